@@ -1,0 +1,9 @@
+using System;
+
+namespace VelraTro
+{
+    public static class SystemClock
+    {
+        public static DateTimeOffset UtcNow => DateTimeOffset.UtcNow;
+    }
+}
