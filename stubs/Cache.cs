@@ -1,4 +1,4 @@
-// Stand-in for the maker's VelraTro.Caching library, which no registry serves: every CacheType is kept in one in-memory cache.
+// In-memory stand-in for the maker's VelraTro.Caching library, which no registry serves.
 using System;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Caching.Memory;

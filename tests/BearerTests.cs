@@ -12,40 +12,34 @@ namespace Tests
 {
     public class BearerTests
     {
-        private readonly IServiceProvider _services;
-        private readonly ISecurityToken _tokens;
+        private readonly IServiceProvider _services = new ServiceCollection().AddLogging().AddSingleton<ICache, Cache>()
+            .AddAuthentication().AddCachingBearer<int>().Services.BuildServiceProvider();
 
-        public BearerTests()
-        {
-            var services = new ServiceCollection().AddLogging().AddSingleton<ICache, Cache>();
-            services.AddAuthentication().AddCachingBearer<int>();
-            _services = services.BuildServiceProvider();
-            _tokens = _services.GetRequiredService<ISecurityToken>();
-        }
+        private ISecurityToken Tokens => _services.GetRequiredService<ISecurityToken>();
 
-        private static AuthenticationTicket Ticket(int days)
+        private string WriteToken(int days)
         {
             var now = DateTimeOffset.UtcNow;
-            var identity = new ClaimsIdentity(new[] { new Claim(ClaimTypes.Name, "ann") }, "Bearer");
-            return new AuthenticationTicket(new ClaimsPrincipal(identity), new AuthenticationProperties { IssuedUtc = now, ExpiresUtc = now.AddDays(days) }, "Bearer");
+            var user = new ClaimsPrincipal(new ClaimsIdentity([new Claim(ClaimTypes.Name, "ann")], "Bearer"));
+            return Tokens.WriteToken(new AuthenticationTicket(user, new AuthenticationProperties { IssuedUtc = now, ExpiresUtc = now.AddDays(days) }, "Bearer"));
         }
 
         private Task<AuthenticateResult> AuthenticateAsync(string token)
         {
             var context = new DefaultHttpContext { RequestServices = _services.CreateScope().ServiceProvider };
-            if (token != null) context.Request.Headers.Authorization = "Bearer " + token;
+            context.Request.Headers.Authorization = token;
             return context.AuthenticateAsync("Bearer");
         }
 
         [Fact]
         public async Task Authenticate()
         {
-            var token = _tokens.WriteToken(Ticket(1));
-            Assert.Equal("ann", (await AuthenticateAsync(token)).Principal.Identity.Name);
+            var token = WriteToken(1);
+            Assert.Equal("ann", (await AuthenticateAsync("Bearer " + token)).Principal.Identity.Name);
             Assert.True((await AuthenticateAsync(null)).None);
-            Assert.NotNull((await AuthenticateAsync("unknown")).Failure);
-            _tokens.RemoveToken(token);
-            Assert.True((await AuthenticateAsync(token)).Succeeded);
+            Assert.NotNull((await AuthenticateAsync("Bearer unknown")).Failure);
+            Tokens.RemoveToken(token);
+            Assert.True((await AuthenticateAsync("Bearer " + token)).Succeeded);
         }
 
         [Theory]
@@ -53,8 +47,8 @@ namespace Tests
         [InlineData(30, 30)]
         public void Store(int days, int kept)
         {
-            var ticket = _tokens.ReadToken(_tokens.WriteToken(Ticket(days)));
-            Assert.Equal(TimeSpan.FromDays(kept), ticket.Properties.ExpiresUtc - ticket.Properties.IssuedUtc);
+            var properties = Tokens.ReadToken(WriteToken(days)).Properties;
+            Assert.Equal(TimeSpan.FromDays(kept), properties.ExpiresUtc - properties.IssuedUtc);
         }
     }
 }

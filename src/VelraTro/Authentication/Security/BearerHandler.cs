@@ -17,11 +17,11 @@ namespace VelraTro.Authentication.Security
         protected override Task<AuthenticateResult> HandleAuthenticateAsync()
         {
             string authorization = Request.Headers.Authorization;
-            if (authorization is null || !authorization.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
+            if (authorization?.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) != true)
                 return Task.FromResult(AuthenticateResult.NoResult());
 
-            var ticket = Options.SecurityToken.ReadToken(authorization.Substring(7).Trim());
-            return Task.FromResult(ticket is null ? AuthenticateResult.Fail("Unknown access token.") : AuthenticateResult.Success(ticket));
+            var ticket = Options.SecurityToken.ReadToken(authorization.Substring(7));
+            return Task.FromResult(ticket is null ? AuthenticateResult.Fail("Unknown token") : AuthenticateResult.Success(ticket));
         }
     }
 }
