@@ -40,9 +40,9 @@ namespace VelraTro.Authentication.Security.Caching
             if (!lifetime.HasValue || lifetime.Value.TotalSeconds < TimeSpan.FromDays(7).TotalSeconds)
             {
                 lifetime = TimeSpan.FromDays(7);
-                var credential = SystemClock.UtcNow;
-                authenticationTicket.Properties.IssuedUtc = credential;
-                authenticationTicket.Properties.ExpiresUtc = credential.Add(lifetime.Value);
+                var now = SystemClock.UtcNow;
+                authenticationTicket.Properties.IssuedUtc = now;
+                authenticationTicket.Properties.ExpiresUtc = now.Add(lifetime.Value);
             }
 
             // Cache expiry uses local time while the ticket times use UTC.
